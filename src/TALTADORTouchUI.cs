@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TALTADORTouchUI : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
