@@ -27,29 +27,29 @@ public class TALTADORAndroidIAP : MonoBehaviour {
     private void Store_OnRestoreTransactionsFinished(bool res)
     {
         Debug.Log("Store_OnRestoreTransactionsFinished :" + res);
-        // The checks run in this order and stop at the first product whose balance is 1. Lifetime
-        // goods never go above 1.
+        // Each product is checked on its own, so every owned one is restored. Lifetime goods never
+        // go above 1.
         if (res) {
             if (StoreInventory.GetItemBalance("colors.palette") == 1) {
                 PlayerPrefs.SetInt("colors.palette", 99);
                 ENKUIMainMenu.Instance.CheckPurchasedColors();
             }
-            else if (StoreInventory.GetItemBalance("unlock.all.packs") == 1) {
+            if (StoreInventory.GetItemBalance("unlock.all.packs") == 1) {
                 ENKUIMainMenu.Instance.m_Library.UnlockAllGroups();
             }
-            else if (StoreInventory.GetItemBalance("mermaids.pack") == 1) {
+            if (StoreInventory.GetItemBalance("mermaids.pack") == 1) {
                 ENKUIMainMenu.Instance.m_Library.UnlockGroup("mermaids.pack");
             }
-            else if (StoreInventory.GetItemBalance("animals.pack") == 1) {
+            if (StoreInventory.GetItemBalance("animals.pack") == 1) {
                 ENKUIMainMenu.Instance.m_Library.UnlockGroup("animals.pack");
             }
-            else if (StoreInventory.GetItemBalance("monsters.pack") == 1) {
+            if (StoreInventory.GetItemBalance("monsters.pack") == 1) {
                 ENKUIMainMenu.Instance.m_Library.UnlockGroup("monsters.pack");
             }
-            else if (StoreInventory.GetItemBalance("robots.pack") == 1) {
+            if (StoreInventory.GetItemBalance("robots.pack") == 1) {
                 ENKUIMainMenu.Instance.m_Library.UnlockGroup("robots.pack");
             }
-            else if (StoreInventory.GetItemBalance("christmas.pack") == 1) {
+            if (StoreInventory.GetItemBalance("christmas.pack") == 1) {
                 ENKUIMainMenu.Instance.m_Library.UnlockGroup("christmas.pack");
             }
             // Writes PlayerPrefs to disk now instead of waiting for the app to quit.

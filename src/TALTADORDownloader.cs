@@ -148,9 +148,9 @@ public class TALTADORDownloader : MonoBehaviour {
 		System.IO.TextWriter writer = null;
 		try{
 			var serializer = new System.Xml.Serialization.XmlSerializer(typeof(TALTADORImageGroups),new System.Type[3]{typeof(TALTADORImageGroups),typeof(TALTADORImageGroup),typeof(TALTADORImage)});
-			writer = new System.IO.StreamWriter(Application.persistentDataPath+"\\"+fileName);
+			writer = new System.IO.StreamWriter(System.IO.Path.Combine(Application.persistentDataPath,fileName));
 			serializer.Serialize(writer,data);
-			Debug.Log("Save Complete to location:"+Application.persistentDataPath+"\\"+fileName);
+			Debug.Log("Save Complete to location:"+System.IO.Path.Combine(Application.persistentDataPath,fileName));
 
 		}
 		catch(Exception es){

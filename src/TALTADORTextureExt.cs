@@ -79,14 +79,13 @@ public static class TALTADORTextureExt
     }
 
     /// <summary>
-    /// Treats colours as equal when channels 1 to 3 (green, blue, alpha) each differ by less than
-    /// 0.05; red is not compared.
+    /// Treats colours as equal when red, green, blue and alpha each differ by less than 0.05.
     /// </summary>
     public static bool CompareColor(Color a, Color b)
     {
         float TH = 0.05f;
 
-        if (Mathf.Abs(a[1] - b[1]) < TH && Mathf.Abs(a[2] - b[2]) < TH && Mathf.Abs(a[3] - b[3]) < TH)
+        if (Mathf.Abs(a[0] - b[0]) < TH && Mathf.Abs(a[1] - b[1]) < TH && Mathf.Abs(a[2] - b[2]) < TH && Mathf.Abs(a[3] - b[3]) < TH)
         {
             return true;
         }
