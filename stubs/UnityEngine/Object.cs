@@ -85,10 +85,6 @@ namespace UnityEngine
         internal bool m_KeepOnLoad;
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -189,8 +185,8 @@ namespace UnityEngine
 
         internal void DestroyNow()
         {
-            transform.SetParent(null, false);
             MarkDestroyed();
+            transform.SetParent(null, false);
         }
 
         void MarkDestroyed()
@@ -248,12 +244,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
-    {
-        public bool enabled = true;
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         internal bool m_Awoken;
@@ -400,11 +391,6 @@ namespace UnityEngine
         public static float deltaTime
         {
             get { return EngineHost.FrameTime; }
-        }
-
-        public static float time
-        {
-            get { return (float)EngineHost.m_Time; }
         }
     }
 

@@ -17,8 +17,7 @@ namespace UnityEngine
 
     public enum SpriteMeshType
     {
-        FullRect,
-        Tight
+        FullRect
     }
 
     public class Texture : Object
@@ -224,7 +223,7 @@ namespace UnityEngine
         }
     }
 
-    public class Camera : Behaviour
+    public class Camera : Component
     {
         public float orthographicSize = 5;
 

@@ -75,7 +75,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public Vector2 delta;
     }
 
     public interface IEventSystemHandler
@@ -179,7 +178,6 @@ namespace UnityEngine.UI
     {
         public RectTransform content;
         public bool horizontal = true;
-        public bool vertical = true;
         public bool inertia = true;
         public Vector2 velocity;
 
