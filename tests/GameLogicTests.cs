@@ -124,6 +124,7 @@ namespace Tests
                 Assert.Equal("7", loaded.VersionNumber);
                 Assert.Equal("Robots", loaded.Groups[0].GroupName);
             }
+            Directory.Delete(folder, true);
         }
     }
 }
