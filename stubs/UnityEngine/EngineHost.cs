@@ -18,7 +18,6 @@ namespace UnityEngine
         internal static List<MonoBehaviour> m_Behaviours = new List<MonoBehaviour>();
         internal static List<Coroutine> m_Coroutines = new List<Coroutine>();
         internal static List<Object> m_PendingDestroy = new List<Object>();
-        internal static long m_NextOrder;
         internal static double m_Time;
         internal static long m_Frame;
         internal static bool m_Building;
@@ -173,9 +172,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The behaviours that run, in the order they were made.
+        /// </summary>
         static IEnumerable<MonoBehaviour> Alive()
         {
-            return m_Behaviours.OrderBy(b => b.m_Order).ToList().Where(b => !b.m_Destroyed && b.gameObject.activeInHierarchy && b.m_Awoken);
+            return m_Behaviours.ToList().Where(b => !b.m_Destroyed && b.gameObject.activeInHierarchy && b.m_Awoken);
         }
 
         static void LoadScene(string name)

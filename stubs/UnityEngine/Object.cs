@@ -249,13 +249,11 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         internal bool m_Awoken;
         internal bool m_Started;
-        internal long m_Order = EngineHost.m_NextOrder++;
 
         internal override void OnCloned()
         {
             m_Awoken = false;
             m_Started = false;
-            m_Order = EngineHost.m_NextOrder++;
         }
 
         /// <summary>
