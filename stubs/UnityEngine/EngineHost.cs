@@ -177,7 +177,7 @@ namespace UnityEngine
         /// </summary>
         static IEnumerable<MonoBehaviour> Alive()
         {
-            return m_Behaviours.ToList().Where(b => !b.m_Destroyed && b.gameObject.activeInHierarchy && b.m_Awoken);
+            return m_Behaviours.ToList().Where(b => b.gameObject.activeInHierarchy && b.m_Awoken);
         }
 
         static void LoadScene(string name)

@@ -193,10 +193,6 @@ namespace UnityEngine
         {
             m_Destroyed = true;
             EngineHost.m_Objects.Remove(this);
-            foreach (Component component in m_Components)
-            {
-                component.m_Destroyed = true;
-            }
             EngineHost.m_Behaviours.RemoveAll(b => b.gameObject == this);
             foreach (Transform child in transform.m_Children)
             {
