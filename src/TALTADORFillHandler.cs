@@ -87,13 +87,13 @@ public class TALTADORFillHandler : MonoBehaviour
             using (var binary = new System.IO.BinaryWriter(stream))
             {
                 binary.Write(bytes);
-                if (OnShareFile != null)
-                {
-                    OnShareFile(path);
-                }
-                shareImage(path);
             }
         }
+        if (OnShareFile != null)
+        {
+            OnShareFile(path);
+        }
+        shareImage(path);
 
         // Destroyed explicitly because Texture2D objects are not freed by the garbage collector.
         Destroy(temp);

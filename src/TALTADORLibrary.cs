@@ -373,9 +373,9 @@ public class TALTADORLibrary : MonoBehaviour
         }
 
 
-        // Height is (cell height + 53) per item for count - 2 items plus 250; e.g. cells of 300
-        // and 6 items give 353 * 4 + 250 = 1662.
-        m_MyWorkScrollPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(m_MyWorkScrollPanel.GetComponent<RectTransform>().sizeDelta.x, (m_MyWorkScrollPanel.GetComponent<GridLayoutGroup>().cellSize.y + 53) * ((count - 2)) + 250);
+        // Height is (cell height + 53) per item for count - 2 items, and none below 2 items, plus
+        // 250; e.g. cells of 300 and 6 items give 353 * 4 + 250 = 1662.
+        m_MyWorkScrollPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(m_MyWorkScrollPanel.GetComponent<RectTransform>().sizeDelta.x, (m_MyWorkScrollPanel.GetComponent<GridLayoutGroup>().cellSize.y + 53) * Mathf.Max(0, count - 2) + 250);
         m_MyWorkScrollPanel.GetComponentInParent<ScrollRect>().velocity = Vector2.zero;
         m_MyWorkScrollPanel.GetComponentInParent<ScrollRect>().verticalNormalizedPosition = 1;
     }

@@ -210,9 +210,19 @@ namespace Tests
         public void ShareWritesAnOpaqueJpegAndSendsIt()
         {
             Player.Start(m_Folder);
-            Do("click Standard", "click S1", "click Share");
+            byte[] shared = null;
+            System.Action<string> read = path => shared = File.ReadAllBytes(path);
+            TALTADORFillHandler.OnShareFile += read;
+            try
+            {
+                Do("click Standard", "click S1", "click Share");
+            }
+            finally
+            {
+                TALTADORFillHandler.OnShareFile -= read;
+            }
             var jpg = new Texture2D(1, 1);
-            Assert.True(jpg.LoadImage(File.ReadAllBytes(Path.Combine(m_Folder, "temp.jpg"))));
+            Assert.True(jpg.LoadImage(shared));
             Assert.True(Pixel(jpg, 10, 10).b > 250 && Pixel(jpg, 10, 10).r > 250);
             Assert.True(Logged("startActivity"));
             Assert.True(Logged("ShareImage, S1"));
@@ -351,6 +361,8 @@ namespace Tests
             Assert.Equal(0.2f, Get<ScrollRect>("CollectionsPanel").horizontalNormalizedPosition, 2);
             Do("drag CollectionsPanel 300", "wait 1");
             Assert.Equal(0f, Get<ScrollRect>("CollectionsPanel").horizontalNormalizedPosition, 2);
+            Do("drag CollectionsPanel -4400", "wait 1");
+            Assert.Equal(1f, Get<ScrollRect>("CollectionsPanel").horizontalNormalizedPosition, 2);
         }
     }
 }

@@ -101,13 +101,14 @@ namespace UnityEngine.UI.Extensions
             if (_scroll_rect.horizontal)
             {
                 _lerp = true;
-                // Dragging right by more than ScrollThreshold calls GoToNext, and a smaller move
-                // snaps back to the nearest recorded page.
+                // Dragging right by more than ScrollThreshold calls GoToNext, dragging left calls
+                // GoToPrevious unless on the last page, and otherwise the content snaps back to the
+                // nearest recorded page.
                 if (ScreensContainer.localPosition.x - m_StartDragPos.x > ScrollThreshold)
                 {
                     GoToNext();
                 }
-                else if (ScreensContainer.localPosition.x - m_StartDragPos.x < -ScrollThreshold)
+                else if (ScreensContainer.localPosition.x - m_StartDragPos.x < -ScrollThreshold && CurrentIndex < Screens - 1)
                 {
                     GoToPrevious();
                 }
