@@ -11,7 +11,6 @@ namespace UnityEngine
     public class Object
     {
         public string name;
-        internal bool m_Destroyed;
 
         public static void Destroy(Object obj)
         {
@@ -26,10 +25,6 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 go.DestroyNow();
-            }
-            else if (obj != null)
-            {
-                obj.m_Destroyed = true;
             }
         }
 
@@ -82,6 +77,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_Active = true;
+        internal bool m_Destroyed;
         internal bool m_KeepOnLoad;
         public Transform transform { get; private set; }
 
