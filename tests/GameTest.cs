@@ -57,8 +57,7 @@ namespace Tests
         /// </summary>
         protected static Color32 Page(int x, int y)
         {
-            var tex = (Texture2D)Get<Renderer>("Page").material.mainTexture;
-            return tex.GetPixels32()[x + y * tex.width];
+            return Pixel((Texture2D)Get<Renderer>("Page").material.mainTexture, x, y);
         }
 
         protected static Color32 Pixel(Texture2D tex, int x, int y)
