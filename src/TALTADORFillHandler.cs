@@ -155,7 +155,7 @@ public class TALTADORFillHandler : MonoBehaviour
         m_Tex.Apply();
         colors = m_Tex.GetPixels32();
         LargeImage.sharedMaterial.mainTexture = m_CurrentLargeImage;
-        GetComponent<Renderer>().sharedMaterial.mainTexture = (Texture)m_Tex;       
+        GetComponent<Renderer>().sharedMaterial.mainTexture = m_Tex;       
         System.GC.Collect();
         Resources.UnloadUnusedAssets();
     }
@@ -267,12 +267,12 @@ public class TALTADORFillHandler : MonoBehaviour
         m_CurrentLargeImage = largeImage;
         m_CurrentFileName = fileName;
         // Same kind of editable copy as in ResetImage. colors is taken from it after Apply.
-        m_Tex = new Texture2D(m_CurrentImage.width, m_CurrentImage.height, TextureFormat.RGBA32, false); ;
+        m_Tex = new Texture2D(m_CurrentImage.width, m_CurrentImage.height, TextureFormat.RGBA32, false);
         m_Tex.SetPixels32(m_CurrentImage.GetPixels32());
         m_Tex.Apply();
         LargeImage.sharedMaterial.mainTexture = m_CurrentLargeImage;
         colors = m_Tex.GetPixels32();
-        GetComponent<Renderer>().sharedMaterial.mainTexture = (Texture)m_Tex;
+        GetComponent<Renderer>().sharedMaterial.mainTexture = m_Tex;
         // Taps are blocked for 0.1 s after a new page is set, so the touch that opened the page
         // does not also fill it.
         m_Pause = true;

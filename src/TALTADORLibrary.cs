@@ -335,10 +335,8 @@ public class TALTADORLibrary : MonoBehaviour
         int count = 0;
         foreach (var kvp in m_FilesList)
         {
-            foreach (var itm in kvp.Value)
+            foreach (var s in kvp.Value)
             {
-                string s = itm;
-
                 if (PlayerPrefs.HasKey(kvp.Key + "_" + s + "_Modified"))
                 {
                     GameObject newImg = Instantiate(m_PreviewButtomTemplate) as GameObject;
@@ -499,8 +497,6 @@ public class TALTADORLibrary : MonoBehaviour
 
         foreach (var file in files)
         {
-            var _file = file;
-
             GameObject newImg = Instantiate(m_PreviewButtomTemplate) as GameObject;
             newImg.name = file;            
 

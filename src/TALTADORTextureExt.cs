@@ -98,11 +98,7 @@ public static class TALTADORTextureExt
     {
         var colors = tex.GetPixels32();
 
-        Color32[] colors2 = new Color32[1];
-        colors2[0] = (Color32)aBorderColor;
-
         TextureUtil.floodFillLineGetRegion(new IntVector2(aX, aY), ref colors, persistentLayer, tex.width, tex.height, aFillColor);
-        int rowCount = 0;
 
         tex.SetPixels32(colors);
     }

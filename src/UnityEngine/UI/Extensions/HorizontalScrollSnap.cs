@@ -45,19 +45,19 @@ namespace UnityEngine.UI.Extensions
                     // Records the container's local position at each page by setting the
                     // normalized position i/(Screens-1), so 5 pages give 0, 0.25, 0.5, 0.75 and 1.
                     // Mathf.Max stops a single page from dividing by zero.
-                    _scroll_rect.horizontalNormalizedPosition = (float)i / Mathf.Max(1f, (float)(Screens - 1));
+                    _scroll_rect.horizontalNormalizedPosition = i / Mathf.Max(1f, Screens - 1);
                     _positions.Add(ScreensContainer.localPosition);
                 }
             }
 
             // StartingScreen is used as a zero-based index here, so 2 of 5 pages gives 0.5.
-            _scroll_rect.horizontalNormalizedPosition = (float)StartingScreen / Mathf.Max(1f, (float)(Screens - 1));
+            _scroll_rect.horizontalNormalizedPosition = StartingScreen / Mathf.Max(1f, Screens - 1);
 
         }
 
         public void UpdateStartIndex()
         {
-            gameObject.GetComponent<ScrollRect>().horizontalNormalizedPosition = StartingScreen / Mathf.Max(1, ((float)ScreensContainer.transform.childCount - 1f)); ;
+            gameObject.GetComponent<ScrollRect>().horizontalNormalizedPosition = StartingScreen / Mathf.Max(1, ScreensContainer.transform.childCount - 1f);
         }
 
         void Update()
