@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-// The start: plays the engine player's part, one command a line on standard input (../shared/START.md).
+// The start: plays the engine player's part, one command a line on standard input.
 public static class Program
 {
     public static void Main(string[] args)

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 
-// The game's two scenes, made with the engine's API and wired as ../shared/START.md lists.
+// The game's two scenes, made with the engine's API and wired to the game's scripts.
 public static class Scenes
 {
     // This app's own entry in server/ads.xml.

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The page's fill, undo, thumbnail, texture helpers and catalogue writer (job 19 and the rules of job 5).
+    /// The page's fill, undo, thumbnail, texture helpers and catalogue writer.
     /// </summary>
     public class GameLogicTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// One test a job of ../shared/JOBS.md, driven through the start with the player's commands.
+    /// One test for each thing the game does, driven through the start with the player's commands.
     /// </summary>
     public class JobTests : GameTest
     {
