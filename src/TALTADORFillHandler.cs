@@ -29,22 +29,22 @@ public class TALTADORFillHandler : MonoBehaviour
         m_FillColor = pColor;
     }
 
-    Texture2D getOpaueCurrentImage()
+    Texture2D getOpaqueCurrentImage()
     {
         Texture2D tempBack = new Texture2D(m_Tex.width, m_Tex.height);
-        Color32[] beckendColors = new Color32[colors.Length];
-        colors.CopyTo(beckendColors, 0);
-        for (int i = 0; i < beckendColors.Length; i++)
+        Color32[] opaqueColors = new Color32[colors.Length];
+        colors.CopyTo(opaqueColors, 0);
+        for (int i = 0; i < opaqueColors.Length; i++)
         {
             // JPEG has no alpha channel, so any pixel with alpha below 250 is saved as opaque
             // white.
-            if (beckendColors[i].a < 250)
+            if (opaqueColors[i].a < 250)
             {
-                beckendColors[i] = Color.white;
+                opaqueColors[i] = Color.white;
             }
 
         }
-        tempBack.SetPixels32(beckendColors);
+        tempBack.SetPixels32(opaqueColors);
         tempBack.Apply();
         return tempBack;
     }
@@ -78,7 +78,7 @@ public class TALTADORFillHandler : MonoBehaviour
 
     public void SaveToJPG()
     {
-        Texture2D temp = getOpaueCurrentImage();
+        Texture2D temp = getOpaqueCurrentImage();
 
         byte[] bytes = temp.EncodeToJPG(100);
         string path = System.IO.Path.Combine(Application.persistentDataPath, "temp.jpg");

@@ -60,11 +60,11 @@ public class TALTADORInHouseAd : MonoBehaviour {
 		/// comparison is strict. The list must not be empty, or m_Ads[0] throws.
 		/// </summary>
 		public TALTADORInHouseAdData GetAd(){
-			int highestPror = int.MinValue;
+			int highestPriority = int.MinValue;
 			TALTADORInHouseAdData data = m_Ads[0];
 			foreach(TALTADORInHouseAdData ad in m_Ads){
-				if(ad.Priority>highestPror){
-					highestPror = ad.Priority;
+				if(ad.Priority>highestPriority){
+					highestPriority = ad.Priority;
 					data = ad;
 				}
 			}

@@ -275,7 +275,7 @@ public class TALTADORLibrary : MonoBehaviour
 
         SaveTexture(tex, saveAs);
         // Also sets the "_Modified" flag that GenerateMyWork uses to list this picture.
-        generateThumnail(tex, saveAs, true);
+        generateThumbnail(tex, saveAs, true);
     }
 
     public void ReGeneratePreview()
@@ -387,7 +387,7 @@ public class TALTADORLibrary : MonoBehaviour
     /// Writes a thumbnail at half width and half height next to the full image, under the key name
     /// + "_Thumb".
     /// </summary>
-    private void generateThumnail(Texture2D tex, string name, bool isModified = false)
+    private void generateThumbnail(Texture2D tex, string name, bool isModified = false)
     {
         if (isModified)
         {
@@ -442,7 +442,7 @@ public class TALTADORLibrary : MonoBehaviour
                 }
 
                 var tex = Resources.Load<Texture2D>(folder + "/" + name);
-                generateThumnail(tex, m_Enumerator.Current.Key + "_" + tex.name);
+                generateThumbnail(tex, m_Enumerator.Current.Key + "_" + tex.name);
             }
 
             // Wrapping to 0 makes the next call move on to the next collection.

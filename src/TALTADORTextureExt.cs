@@ -104,14 +104,14 @@ public static class TALTADORTextureExt
     }
 
     /// <summary>
-    /// Fills outward from the start until pixels near refCol; colors2 records visited pixels, so
+    /// Fills outward from the start until pixels near refCol; visited marks filled pixels, so
     /// each is filled once even when the fill looks like the border.
     /// </summary>
     public static void FloodFillBorder(this Texture2D aTex, ref Color32[] colors, int aX, int aY, Color aFillColor, Color refCol)
     {
         int w = aTex.width;
         int h = aTex.height;
-        byte[] colors2 = new byte[colors.Length];
+        byte[] visited = new byte[colors.Length];
 
         var nodes = new Queue<Point>();
 
@@ -121,40 +121,40 @@ public static class TALTADORTextureExt
             var current = nodes.Dequeue();
             for (var i = current.x; i < w; i++)
             {
-                if (colors2[i + current.y * w] > 0 || CompareColor(colors[i + current.y * w], refCol))
+                if (visited[i + current.y * w] > 0 || CompareColor(colors[i + current.y * w], refCol))
                     break;
 
                 colors[i + current.y * w] = aFillColor;
-                colors2[i + current.y * w] = 1;
+                visited[i + current.y * w] = 1;
 
                 if (current.y + 1 < h)
                 {
-                    if (colors2[i + current.y * w + w] == 0 && !CompareColor(colors[i + current.y * w + w], refCol))
+                    if (visited[i + current.y * w + w] == 0 && !CompareColor(colors[i + current.y * w + w], refCol))
                         nodes.Enqueue(new Point(i, current.y + 1));
                 }
                 if (current.y - 1 >= 0)
                 {
-                    if (colors2[i + current.y * w - w] == 0 && !CompareColor(colors[i + current.y * w - w], refCol))
+                    if (visited[i + current.y * w - w] == 0 && !CompareColor(colors[i + current.y * w - w], refCol))
                         nodes.Enqueue(new Point(i, current.y - 1));
                 }
             }
 
             for (var i = current.x - 1; i >= 0; i--)
             {
-                if (colors2[i + current.y * w] > 0 || CompareColor(colors[i + current.y * w], refCol))
+                if (visited[i + current.y * w] > 0 || CompareColor(colors[i + current.y * w], refCol))
                     break;
 
                 colors[i + current.y * w] = aFillColor;
-                colors2[i + current.y * w] = 1;
+                visited[i + current.y * w] = 1;
 
                 if (current.y + 1 < h)
                 {
-                    if (colors2[i + current.y * w + w] == 0 && !CompareColor(colors[i + current.y * w + w], refCol))
+                    if (visited[i + current.y * w + w] == 0 && !CompareColor(colors[i + current.y * w + w], refCol))
                         nodes.Enqueue(new Point(i, current.y + 1));
                 }
                 if (current.y - 1 >= 0)
                 {
-                    if (colors2[i + current.y * w - w] == 0 && !CompareColor(colors[i + current.y * w - w], refCol))
+                    if (visited[i + current.y * w - w] == 0 && !CompareColor(colors[i + current.y * w - w], refCol))
                         nodes.Enqueue(new Point(i, current.y - 1));
                 }
             }
